@@ -11,72 +11,8 @@ using System.Xml;
 
 namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
 {
-    [Export(typeof(IMarkerTypeRecognizer))]
-    public class CrossOnlyMarkerTypeRecognizer : BaseCircleMarkerTypeRecognizer<CirclesAndLinesImageProcessor>
+    public partial class CrossOnlyMarkerTypeRecognizer
     {
-        private LinesRecognizerControls _controls;
-        private CrossOnlyMarkerTypeRecognizerSettings _settings;
-
-        public CrossOnlyMarkerTypeRecognizer()
-            : base(new MarkerTypeInfo(MarkerType.CrossOnly), new CirclesAndLinesImageProcessor())
-        {
-            this._controls = new LinesRecognizerControls();
-            this._controls.LineSettingsChanged += new EventHandler(_controls_LineSettingsChanged);
-            this._settings = new CrossOnlyMarkerTypeRecognizerSettings();
-        }
-
-        /// <summary>
-        /// Copies the control values into the settings used by the next ProcessImage call.
-        /// </summary>
-        private void _controls_LineSettingsChanged(object sender, EventArgs e)
-        {
-            this._settings.LineThreshold = this._controls.LineThreshold;
-            this._settings.MinLineLen = this._controls.MinLineLen;
-            this._settings.MaxLineGap = this._controls.MaxLineGap;
-        }
-
-        public override UserControl RecognizerControls
-        {
-            get { return this._controls; }
-        }
-
-        #region settings management
-        /// <summary>
-        /// Loaded settings replace the current object; when none load, the current object is kept
-        /// and given the caller's defaults. Either way the controls are then synced to the result.
-        /// </summary>
-        public override void LoadSettings(IFileSystemContext fsContext, List<XmlElement> xmlSettings, int defaultLineThreshold, int defaultMinLineLen, int defaultMaxLineGap)
-        {
-            string path = fsContext.MapPath(this.getRecognizerSettingsFile());
-            CrossOnlyMarkerTypeRecognizerSettings newSettings = this.loadRecognizerSettings<CrossOnlyMarkerTypeRecognizerSettings>(xmlSettings, path);
-            if (newSettings != null)
-                this._settings = newSettings;
-            else
-            {
-                this._settings.LineThreshold = defaultLineThreshold;
-                this._settings.MaxLineGap = defaultMaxLineGap;
-                this._settings.MinLineLen = defaultMinLineLen;
-            }
-
-            this._controls.LineThreshold = this._settings.LineThreshold;
-            this._controls.MinLineLen = this._settings.MinLineLen;
-            this._controls.MaxLineGap = this._settings.MaxLineGap;
-        }
-
-        public override bool SaveSettings(IFileSystemContext fsContext, out XmlElement destElement)
-        {
-            string path = fsContext.MapPath(this.getRecognizerSettingsFile());
-            return this.saveRecognizerSettings<CrossOnlyMarkerTypeRecognizerSettings>(this._settings, path, out destElement);
-        }
-        #endregion
-
-        public override System.Drawing.Bitmap ProcessImage(CameraImage camImage, bool getProcessedImage, ref ImageExtractedInformation finalInfo)
-        {
-            return this.ImageProcessor.ProcessImage(this._settings.LineThreshold, this._settings.MinLineLen, this._settings.MaxLineGap,
-                camImage, getProcessedImage, ref finalInfo
-                );
-        }
-
         /// <summary>
         /// Per-intersection record of its three nearest other intersections, as (squared distance,
         /// index) pairs; index -1 marks an empty slot.

@@ -29,7 +29,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
     }
 
     [Export(typeof(IMarkerTypeRecognizer))]
-    public class CrossOnlyMarkerTypeRecognizer : BaseCircleMarkerTypeRecognizer<CirclesAndLinesImageProcessor>
+    public partial class CrossOnlyMarkerTypeRecognizer : BaseCircleMarkerTypeRecognizer<CirclesAndLinesImageProcessor>
     {
         private LinesRecognizerControls _controls;
         private CrossOnlyMarkerTypeRecognizerSettings _settings;
@@ -100,54 +100,6 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
         {
             return ImageProcessor.ProcessImage(_settings.LineThreshold, _settings.MinLineLen, _settings.MaxLineGap,
                 camImage, getProcessedImage, ref finalInfo);
-        }
-
-
-
-        /// <summary>
-        /// The marker point is the average of the crossings inside the circle only; the circle
-        /// center is not part of it.
-        /// </summary>
-        public override void ExecuteRecognition(MarkerRecognizerSettings settings, List<Marker> markers, ImageExtractedInformation extractedInfo)
-        {
-            // Processing only circles
-            if (extractedInfo.Circles == null)
-                return;
-
-            List<eMVector> intersections = findLinesIntersections(extractedInfo.Lines);
-
-            foreach (cvCircleInfo circle in extractedInfo.Circles)
-            {
-                eMVector center = new eMVector(circle.centerX, circle.centerY);
-                // Starts at 0 because, unlike circle-and-lines, the center is not counted, though
-                // its value stays in the sum.
-                int centerCount = 0;
-
-                foreach (eMVector intersection in intersections)
-                {
-                    if (isInCircle(circle, intersection))
-                    {
-                        center += intersection;
-                        ++centerCount;
-                    }
-                }
-
-                if (centerCount > 0)
-                {
-                    // Example: center (10,10) plus crossings (12,10) and (14,12) gives (36,32)/2 =
-                    // (18,16), so the circle center weighs in without being counted.
-                    center.X = center.X / centerCount;
-                    center.Y = center.Y / centerCount;
-
-                    // The average is dropped if it falls outside the circle, which the extra
-                    // center term can cause.
-                    if (isInCircle(circle, center))
-                    {
-                        MarkerData md = new MarkerData(center, circle.radius);
-                        addMakerData(md, settings, markers);
-                    }
-                }
-            }
         }
     }
 }

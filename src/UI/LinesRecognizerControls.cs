@@ -41,6 +41,11 @@ namespace norraRia.easyMarker.Processing.UI
         }
 
         /// <summary>
+        /// Set by the cross-only recognizer, which shares this panel.
+        /// </summary>
+        public bool ShowOnlyCrosses { get; set; }
+
+        /// <summary>
         /// Raised only when the user moves a trackbar, never by the property setters.
         /// </summary>
         public event EventHandler LineSettingsChanged;
