@@ -8,6 +8,7 @@ using System.Xml;
 using norraRia.easyMarker;
 using norraRia.easyMarker.Interop;
 using norraRia.easyMarker.Model;
+using norraRia.easyMarker.Processing.UI;
 
 namespace norraRia.easyMarker.Processing.Tests
 {
@@ -40,6 +41,11 @@ namespace norraRia.easyMarker.Processing.Tests
         {
             var result = new MarkerRecognizerResult();
             return Recognizer.RecognizeMarkers(Settings(type, mode), new CameraImage(picture), ref result).ToList();
+        }
+
+        public LinesRecognizerControls LinesPanel(MarkerType type)
+        {
+            return (LinesRecognizerControls)Recognizer.GetRecognizerControls(Settings(type));
         }
 
         public void Dispose()

@@ -142,9 +142,9 @@ namespace norraRia.easyMarker.Processing.Tests
             }
         }
 
-        private static LinesRecognizerControls Lines(Host host, MarkerType type)
+        private static int[] LineValues(LinesRecognizerControls lines)
         {
-            return (LinesRecognizerControls)host.Recognizer.GetRecognizerControls(Host.Settings(type));
+            return new[] { lines.LineThreshold, lines.MinLineLen, lines.MaxLineGap };
         }
 
         [Fact]
@@ -153,16 +153,13 @@ namespace norraRia.easyMarker.Processing.Tests
             List<XmlElement> saved;
             using (var host = new Host(null, 50, 35, 20))
             {
-                Assert.Equal(new[] { 50, 35, 20 }, new[] { Lines(host, MarkerType.CrossOnly).LineThreshold, Lines(host, MarkerType.CrossOnly).MinLineLen, Lines(host, MarkerType.CrossOnly).MaxLineGap });
+                Assert.Equal(new[] { 50, 35, 20 }, LineValues(host.LinesPanel(MarkerType.CrossOnly)));
                 Assert.True(host.Recognizer.SaveSettings(host, out saved));
             }
             using (var host = new Host(saved, 1, 1, 1))
             {
                 foreach (var type in new[] { MarkerType.CircleAndLines, MarkerType.CrossOnly })
-                {
-                    var lines = Lines(host, type);
-                    Assert.Equal(new[] { 50, 35, 20 }, new[] { lines.LineThreshold, lines.MinLineLen, lines.MaxLineGap });
-                }
+                    Assert.Equal(new[] { 50, 35, 20 }, LineValues(host.LinesPanel(type)));
             }
         }
 
@@ -202,7 +199,7 @@ namespace norraRia.easyMarker.Processing.Tests
                 var cross = Host.Picture((g, p) => Host.Cross(g, p, 110, 120, 60), 16);
                 Assert.Single(host.Recognize(MarkerType.CrossOnly, cross));
                 host.Recognizer.ResetMarkers();
-                RaiseScroll(Lines(host, MarkerType.CrossOnly), "_minLineLenTrack", 200);
+                RaiseScroll(host.LinesPanel(MarkerType.CrossOnly), "_minLineLenTrack", 200);
                 Assert.Empty(host.Recognize(MarkerType.CrossOnly, cross));
 
                 List<XmlElement> saved;

@@ -5,7 +5,6 @@ using System.Xml;
 using norraRia.easyMarker.Interop;
 using norraRia.easyMarker.Model;
 using norraRia.easyMarker.Processing.MarkerTypeRecognizer;
-using norraRia.easyMarker.Processing.UI;
 using Xunit;
 
 namespace norraRia.easyMarker.Processing.Tests
@@ -156,11 +155,11 @@ namespace norraRia.easyMarker.Processing.Tests
                 var host = new Host();
                 File.WriteAllText(host.MapPath("eMMarkerTypeRec_CrossOnly.xml"), fromFile.First(e => e.Name == broken.Name).OuterXml);
                 host.Recognizer.LoadSettings(host, pair.Elements, 5, 30, 10);
-                Assert.Equal(pair.Expected, ((LinesRecognizerControls)host.Recognizer.GetRecognizerControls(Host.Settings(MarkerType.CrossOnly))).LineThreshold);
+                Assert.Equal(pair.Expected, host.LinesPanel(MarkerType.CrossOnly).LineThreshold);
                 host.Dispose();
             }
             using (var host = new Host(null, 5, 30, 10))
-                Assert.Equal(5, ((LinesRecognizerControls)host.Recognizer.GetRecognizerControls(Host.Settings(MarkerType.CrossOnly))).LineThreshold);
+                Assert.Equal(5, host.LinesPanel(MarkerType.CrossOnly).LineThreshold);
         }
     }
 }

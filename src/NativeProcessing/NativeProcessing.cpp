@@ -204,7 +204,7 @@ int ST_ProcessImage(RawImageInfo* imgInfo, int numArmsPerStar, int getFilledStar
     // Two levels: outer boundaries, and the holes inside them.
     std::vector<std::vector<cv::Point>> contours;
     std::vector<cv::Vec4i> hierarchy;
-    cv::findContours(bin.clone(), contours, hierarchy, cv::RETR_CCOMP, cv::CHAIN_APPROX_SIMPLE);
+    cv::findContours(bin, contours, hierarchy, cv::RETR_CCOMP, cv::CHAIN_APPROX_SIMPLE);
 
     std::vector<std::vector<cv::Point>> found;
     std::vector<cv::Point> defectPoints;
