@@ -92,7 +92,14 @@ namespace norraRia.easyMarker.Example
             {
                 frame = new CameraImage(new Bitmap(picture));
                 var result = new MarkerRecognizerResult();
-                var markers = recognizer.RecognizeMarkers(settings, frame, ref result).ToList();
+                var found = recognizer.RecognizeMarkers(settings, frame, ref result);
+                if (found == null)
+                {
+                    Console.WriteLine("no recognizer handles marker type {0}", settings.MarkerTypeId);
+                    recognizer.Dispose();
+                    return 1;
+                }
+                var markers = found.ToList();
                 Console.WriteLine("{0}: {1} circles, {2} lines, {3} markers", picture,
                     result.Circles == null ? 0 : result.Circles.Count(), result.Lines == null ? 0 : result.Lines.Count(), markers.Count);
                 foreach (var marker in markers)
