@@ -171,9 +171,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
 
                     // Rewind the stream and read from the beginning
                     memStream.Seek(0, SeekOrigin.Begin);
-                    // Encoding.Default is the system code page, while the bytes were written as
-                    // UTF-8, so non-ASCII text may not survive this step.
-                    string xmlString = Encoding.Default.GetString(memStream.ToArray());
+                    string xmlString = Encoding.UTF8.GetString(memStream.ToArray());
 
                     XmlDocument doc = new XmlDocument();
                     doc.LoadXml(xmlString);

@@ -61,23 +61,18 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
 
             for (int c = 0; c < extractedInfo.Rects.Length; c++)
             {
-                // An already discarded rectangle is not used as the current one, though it is
-                // still checked as a partner of earlier rectangles.
-                if (!discardedRects[c])
+                var curRect = extractedInfo.Rects[c];
+                List<eMVector> curPoints = getPointsFromRect(curRect);
+
+                for (int o = c + 1; o < extractedInfo.Rects.Length; o++)
                 {
-                    var curRect = extractedInfo.Rects[c];
-                    List<eMVector> curPoints = getPointsFromRect(curRect);
+                    var otherRect = extractedInfo.Rects[o];
+                    List<eMVector> otherPoints = getPointsFromRect(otherRect);
 
-                    for (int o = c + 1; o < extractedInfo.Rects.Length; o++)
+                    if (otherPoints.Any(pt => isPointInside(curPoints, pt)) || curPoints.Any(pt => isPointInside(otherPoints, pt)))
                     {
-                        var otherRect = extractedInfo.Rects[o];
-                        List<eMVector> otherPoints = getPointsFromRect(otherRect);
-
-                        if (otherPoints.Any(pt => isPointInside(curPoints, pt)) || curPoints.Any(pt => isPointInside(otherPoints, pt)))
-                        {
-                            discardedRects[c] = true;
-                            discardedRects[o] = true;
-                        }
+                        discardedRects[c] = true;
+                        discardedRects[o] = true;
                     }
                 }
             }

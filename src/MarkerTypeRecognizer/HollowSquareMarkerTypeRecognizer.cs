@@ -65,23 +65,18 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
 
             for (int c = 0; c < extractedInfo.Rects.Length; c++)
             {
-                // A rectangle already cleared by an earlier partner is not tested again as the
-                // current one, so its later overlaps are not searched from it.
-                if (discardedRects[c])
+                var curRect = extractedInfo.Rects[c];
+                List<eMVector> curPoints = getPointsFromRect(curRect);
+
+                for (int o = c + 1; o < extractedInfo.Rects.Length; o++)
                 {
-                    var curRect = extractedInfo.Rects[c];
-                    List<eMVector> curPoints = getPointsFromRect(curRect);
+                    var otherRect = extractedInfo.Rects[o];
+                    List<eMVector> otherPoints = getPointsFromRect(otherRect);
 
-                    for (int o = c + 1; o < extractedInfo.Rects.Length; o++)
+                    if (otherPoints.Any(pt => isPointInside(curPoints, pt)) || curPoints.Any(pt => isPointInside(otherPoints, pt)))
                     {
-                        var otherRect = extractedInfo.Rects[o];
-                        List<eMVector> otherPoints = getPointsFromRect(otherRect);
-
-                        if (otherPoints.Any(pt => isPointInside(curPoints, pt)) || curPoints.Any(pt => isPointInside(otherPoints, pt)))
-                        {
-                            discardedRects[c] = false;
-                            discardedRects[o] = false;
-                        }
+                        discardedRects[c] = false;
+                        discardedRects[o] = false;
                     }
                 }
             }
