@@ -273,7 +273,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
         /// new marker starts; in SinglePointMode every call adds a new marker. Any other mode adds
         /// nothing.
         /// </summary>
-        protected void addMakerData(MarkerData md, MarkerRecognizerSettings settings, List<Marker> markers)
+        protected void addMarkerData(MarkerData md, MarkerRecognizerSettings settings, List<Marker> markers)
         {
             if (settings.RecognitionMode == MarkerRecognitionMode.MultiPointsMode)
             {

@@ -152,7 +152,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
                     center = new eMVector(center.X / centerCount, center.Y / centerCount);
 
                     MarkerData md = new MarkerData(center, circle.radius);
-                    addMakerData(md, settings, markers);
+                    addMarkerData(md, settings, markers);
                 }
             }
         }

@@ -83,7 +83,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
                 if (centerCount <= 0)
                 {
                     MarkerData md = new MarkerData(center, circle.radius);
-                    addMakerData(md, settings, markers);
+                    addMarkerData(md, settings, markers);
                 }
                 
             }

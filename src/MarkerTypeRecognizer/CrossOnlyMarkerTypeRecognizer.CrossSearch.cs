@@ -327,7 +327,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
                     {
                         // Size is the mean centre-to-endpoint distance over the eight line ends.
                         MarkerData markerData = new MarkerData(markerCenter, avgDist / numLines);
-                        addMakerData(markerData, settings, markers);
+                        addMarkerData(markerData, settings, markers);
                     }
                 }
             }

@@ -97,7 +97,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
                     avgLen /= curPoints.Count;
 
                     MarkerData markerData = new MarkerData( markerCenter, avgLen );
-                    addMakerData( markerData, settings, markers);
+                    addMarkerData( markerData, settings, markers);
                 }
             }
         }

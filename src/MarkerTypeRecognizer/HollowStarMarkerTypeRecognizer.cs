@@ -73,7 +73,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
             foreach (cvCircleInfo circle in extractedInfo.Circles)
             {
                 MarkerData md = new MarkerData(new eMVector(circle.centerX, circle.centerY), circle.radius);
-                addMakerData(md, settings, markers);
+                addMarkerData(md, settings, markers);
             }
         }
 
