@@ -144,8 +144,8 @@ namespace norraRia.easyMarker.Processing
             int i = 0;
             while (i < _data.Count)
             {
-                var zDistance = (_data[i].Center - Center).Length;
-                if (zDistance > upperBound || zDistance < lowerBound)
+                var distance = (_data[i].Center - Center).Length;
+                if (distance > upperBound || distance < lowerBound)
                     _data.RemoveAt(i);
                 else
                     i++;
@@ -157,23 +157,23 @@ namespace norraRia.easyMarker.Processing
 
         private double calcMedian()
         {
-            var ary = new List<double>();
+            var distances = new List<double>();
             foreach (var md in _data)
             {
-                ary.Add((md.Center - Center).Length);
+                distances.Add((md.Center - Center).Length);
             }
-            ary.Sort();
+            distances.Sort();
 
             // Odd count takes the middle element (5 gives index 2); even count averages the two
             // middle ones (4 gives indices 1 and 2).
-            if (ary.Count % 2 > 0)
+            if (distances.Count % 2 > 0)
             {
-                var i = ((ary.Count + 1) / 2) - 1;
-                return ary[i];
+                var i = ((distances.Count + 1) / 2) - 1;
+                return distances[i];
             }
 
-            var j = ary.Count / 2;
-            return (ary[j] + ary[j - 1]) / 2;
+            var j = distances.Count / 2;
+            return (distances[j] + distances[j - 1]) / 2;
         }
 
         private void updateCenterRadius()

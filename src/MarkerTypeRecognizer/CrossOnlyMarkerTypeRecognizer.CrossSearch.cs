@@ -56,18 +56,18 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
                 if (set)
                     return true;
 
-                int gtEltIdx = -1;
+                int farthestIdx = -1;
                 double maxLength = double.MinValue;
                 for (int i = 0; i < ClosestIntersections.Length; i++)
-                    if (gtEltIdx < 0 || maxLength < ClosestIntersections[i].Item1)
+                    if (farthestIdx < 0 || maxLength < ClosestIntersections[i].Item1)
                     {
-                        gtEltIdx = i;
+                        farthestIdx = i;
                         maxLength = ClosestIntersections[i].Item1;
                     }
 
-                if (dist < ClosestIntersections[gtEltIdx].Item1)
+                if (dist < ClosestIntersections[farthestIdx].Item1)
                 {
-                    ClosestIntersections[gtEltIdx] = new Tuple<double, int>(dist, idx);
+                    ClosestIntersections[farthestIdx] = new Tuple<double, int>(dist, idx);
                     return true;
                 }
                 return false;
@@ -292,7 +292,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
                     markerCenter = new eMVector(markerCenter.X / group.Indexes.Length, markerCenter.Y / group.Indexes.Length);
                     bool validMarker = true;
                     double avgDist = 0.0;
-                    int numLines = 0;
+                    int numDistances = 0;
                     foreach (int idx in group.Indexes)
                     {
                         int firstLineIdx = finalIntersections[idx].FirstIdx;
@@ -320,13 +320,13 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
                             break;
                         }
                         avgDist += distCenterFirstLine1 + distCenterFirstLine2 + distCenterSecondLine1 + distCenterSecondLine2;
-                        numLines += 4;
+                        numDistances += 4;
                     }
 
                     if (validMarker)
                     {
                         // Size is the mean centre-to-endpoint distance over the eight line ends.
-                        MarkerData markerData = new MarkerData(markerCenter, avgDist / numLines);
+                        MarkerData markerData = new MarkerData(markerCenter, avgDist / numDistances);
                         addMarkerData(markerData, settings, markers);
                     }
                 }
