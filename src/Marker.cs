@@ -61,7 +61,7 @@ namespace norraRia.easyMarker.Processing
         /// </summary>
         public int GetMarkerConfidentialityPercent(int maxMarkerDataCount)
         {
-            return (int)Math.Round(((float)MarkerDataCount / (float)maxMarkerDataCount) * 100.0f);
+            return (int)Math.Round(((float)MarkerDataCount / maxMarkerDataCount) * 100.0f);
         }
 
         /// <summary>

@@ -44,8 +44,8 @@ namespace norraRia.easyMarker.Processing.ImageProcessor
             {
                 // Unmanaged buffers must hold exactly the reported counts, as the native side
                 // writes them without a length.
-                cvCircleInfo* pCircles = (cvCircleInfo*)System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(cvCircleInfo)) * circlesCount);
-                cvLineInfo* pLines = (cvLineInfo*)System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(cvLineInfo)) * linesCount);
+                cvCircleInfo* pCircles = (cvCircleInfo*)Marshal.AllocHGlobal(Marshal.SizeOf(typeof(cvCircleInfo)) * circlesCount);
+                cvLineInfo* pLines = (cvLineInfo*)Marshal.AllocHGlobal(Marshal.SizeOf(typeof(cvLineInfo)) * linesCount);
 
                 if (CAL_GetCurrentData(pCircles, pLines) == 1)
                 {
@@ -67,8 +67,8 @@ namespace norraRia.easyMarker.Processing.ImageProcessor
                 }
 
                 // Freed on every path once allocated, including when the data fetch fails.
-                System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)pCircles);
-                System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)pLines);
+                Marshal.FreeHGlobal((IntPtr)pCircles);
+                Marshal.FreeHGlobal((IntPtr)pLines);
             }
 
             return result;

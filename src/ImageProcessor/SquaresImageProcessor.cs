@@ -37,7 +37,7 @@ namespace norraRia.easyMarker.Processing.ImageProcessor
             {
                 // Buffer sized from the count returned by SQ_ProcessImage; it is freed whether or
                 // not the fetch succeeds.
-                cvRectInfo* pRectangles = (cvRectInfo*)System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(cvRectInfo)) * squaresCount);
+                cvRectInfo* pRectangles = (cvRectInfo*)Marshal.AllocHGlobal(Marshal.SizeOf(typeof(cvRectInfo)) * squaresCount);
                 if (SQ_GetCurrentData(pRectangles) == 1)
                 {
                     finalInfo.Rects = new cvRectInfo[squaresCount];
@@ -47,7 +47,7 @@ namespace norraRia.easyMarker.Processing.ImageProcessor
                     }
                 }
 
-                System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)pRectangles);
+                Marshal.FreeHGlobal((IntPtr)pRectangles);
             }
 
             return result;

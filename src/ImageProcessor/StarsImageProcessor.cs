@@ -40,7 +40,7 @@ namespace norraRia.easyMarker.Processing.ImageProcessor
             bool drawDefects,
             CameraImage camImage,
             bool getProcessedImage,
-            ref MarkerTypeRecognizer.ImageExtractedInformation finalInfo )
+            ref ImageExtractedInformation finalInfo )
         {
             RawImageInfo imgInfo = camImage.RawImage;
 
@@ -72,7 +72,7 @@ namespace norraRia.easyMarker.Processing.ImageProcessor
             }
             // Reset before reading results, so with zero stars the caller gets an empty structure
             // whose arrays are all null.
-            finalInfo = new MarkerTypeRecognizer.ImageExtractedInformation();
+            finalInfo = new ImageExtractedInformation();
             if (starsCount > 0)
             {
                 // The buffer is sized from the count reported by ST_ProcessImage, so the native

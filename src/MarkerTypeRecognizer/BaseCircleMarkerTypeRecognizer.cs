@@ -17,7 +17,7 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
         /// </summary>
         protected bool isInCircle(cvCircleInfo circle, eMVector vec)
         {
-            var circEMV = new eMVector((double)circle.centerX, (double)circle.centerY);
+            var circEMV = new eMVector(circle.centerX, circle.centerY);
 
             return ((circEMV - vec).Length <= circle.radius);
         }

@@ -6,6 +6,7 @@ using System.Text;
 using System.Runtime.Serialization;
 using System.Xml;
 
+using norraRia.easyMarker.Interop;
 using norraRia.easyMarker.Model;
 
 
@@ -208,20 +209,20 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
         /// Tests every unordered pair once (j starts at i + 1), so n lines give up to n(n-1)/2
         /// points; for example 4 lines give at most 6. Returns an empty list for null input.
         /// </summary>
-        protected List<norraRia.easyMarker.Interop.eMVector> findLinesIntersections(cvLineInfo[] lines)
+        protected List<eMVector> findLinesIntersections(cvLineInfo[] lines)
         {
-            List<norraRia.easyMarker.Interop.eMVector> ret = new List<norraRia.easyMarker.Interop.eMVector>();
+            List<eMVector> ret = new List<eMVector>();
 
             if (lines != null)
             {
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    norraRia.easyMarker.Interop.Segment s1 = new norraRia.easyMarker.Interop.Segment(lines[i].x1, lines[i].y1, lines[i].x2, lines[i].y2);
+                    Segment s1 = new Segment(lines[i].x1, lines[i].y1, lines[i].x2, lines[i].y2);
 
                     for (int j = (i + 1); j < lines.Length; j++)
                     {
-                        norraRia.easyMarker.Interop.Segment s2 = new norraRia.easyMarker.Interop.Segment(lines[j].x1, lines[j].y1, lines[j].x2, lines[j].y2);
-                        norraRia.easyMarker.Interop.eMVector intersection = new norraRia.easyMarker.Interop.eMVector();
+                        Segment s2 = new Segment(lines[j].x1, lines[j].y1, lines[j].x2, lines[j].y2);
+                        eMVector intersection = new eMVector();
 
                         if (s1.Intersection(s2, out intersection))
                         {
@@ -248,12 +249,12 @@ namespace norraRia.easyMarker.Processing.MarkerTypeRecognizer
             {
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    norraRia.easyMarker.Interop.Segment s1 = new norraRia.easyMarker.Interop.Segment(lines[i].x1, lines[i].y1, lines[i].x2, lines[i].y2);
+                    Segment s1 = new Segment(lines[i].x1, lines[i].y1, lines[i].x2, lines[i].y2);
 
                     for (int j = (i + 1); j < lines.Length; j++)
                     {
-                        norraRia.easyMarker.Interop.Segment s2 = new norraRia.easyMarker.Interop.Segment(lines[j].x1, lines[j].y1, lines[j].x2, lines[j].y2);
-                        norraRia.easyMarker.Interop.eMVector intersection = new norraRia.easyMarker.Interop.eMVector();
+                        Segment s2 = new Segment(lines[j].x1, lines[j].y1, lines[j].x2, lines[j].y2);
+                        eMVector intersection = new eMVector();
 
                         if (s1.Intersection(s2, out intersection))
                         {
